@@ -398,12 +398,6 @@ namespace TELTATRO.AppKit
 
 		protected virtual void BuildMainMenu(MenuStrip menu)
 		{
-			BuildFileMenu(menu);
-			BuildEditMenu(menu);
-			BuildViewMenu(menu);
-			BuildWindowMenu(menu);
-			BuildDebugMenu(menu);
-			BuildHelpMenu(menu);
 		}
 
 		private ToolStripMenuItem AddMenu(MenuStrip menu, string text)
