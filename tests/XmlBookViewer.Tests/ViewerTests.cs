@@ -298,15 +298,17 @@ namespace TELTATRO.XmlBookViewerKit.Tests
 		}
 
 		[Fact]
-		public void PrintAllPrintsEveryChapter()
+		public void PrintAllPrintsXmlAndOtherChapters()
 		{
 			Start();
+			File.WriteAllLines(Path.Combine(mFolder, "notes.txt"), Enumerable.Range(1, 60).Select(i => "Note " + i));
+			mEditor.Open(new Url(Book("mixed.mcbook", "one.xhtml", "notes.txt")));
 			string[] before = Pdfs();
 			Answer(DialogResult.OK);
 			CommandContext cc = Run(mEditor, new FilePrintAllCommand(), false);
 			Assert.False(cc.Aborted);
 			Assert.NotNull(mEditor.PrinterSettings);
-			Assert.Equal(new[] { 1, 1 }, Printed(before, 2));
+			Assert.Equal(new[] { 1, 2 }, Printed(before, 2));
 		}
 
 		[Fact]
