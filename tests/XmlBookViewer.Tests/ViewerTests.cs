@@ -91,18 +91,13 @@ namespace TELTATRO.XmlBookViewerKit.Tests
 			timer.Start();
 		}
 
-		private static string[] Pdfs()
+		/// The page counts of the jobs that the PDF printer writes since the given time
+		private static int[] Printed(DateTime since, int jobs)
 		{
 			string folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
-			return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf") : new string[0];
-		}
-
-		/// The page counts of the jobs that the PDF printer writes after those it had written before
-		private static int[] Printed(string[] before, int jobs)
-		{
 			for (int i = 0; i < 200; i++)
 			{
-				string[] pdfs = Pdfs().Except(before).OrderBy(f => File.GetLastWriteTimeUtc(f)).ToArray();
+				string[] pdfs = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf").Where(f => File.GetLastWriteTimeUtc(f) >= since).OrderBy(f => File.GetLastWriteTimeUtc(f)).ToArray() : new string[0];
 				if (pdfs.Length >= jobs && pdfs.All(f => File.ReadAllText(f).Contains("%%EOF")))
 				{
 					return pdfs.Select(f => System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(f), @"/Type\s*/Page[^s]").Count).ToArray();
@@ -128,7 +123,7 @@ namespace TELTATRO.XmlBookViewerKit.Tests
 			string[] lines = Enumerable.Range(1, 120).Select(i => "Line " + i).ToArray();
 			mEditor.Open(new Url(Chapter("long.xhtml", lines)));
 			XmlBookViewer viewer = Viewers().Single(v => v.CurrentUrl.Name == "long.xhtml");
-			string[] before = Pdfs();
+			DateTime before = DateTime.UtcNow;
 			Answer(DialogResult.OK);
 			Assert.True(CommandRouter.TryInvoke(viewer, viewer, new FilePrintCommand()));
 			Assert.Equal(new[] { 3 }, Printed(before, 1));
@@ -303,7 +298,7 @@ namespace TELTATRO.XmlBookViewerKit.Tests
 			Start();
 			File.WriteAllLines(Path.Combine(mFolder, "notes.txt"), Enumerable.Range(1, 60).Select(i => "Note " + i));
 			mEditor.Open(new Url(Book("mixed.mcbook", "one.xhtml", "notes.txt")));
-			string[] before = Pdfs();
+			DateTime before = DateTime.UtcNow;
 			Answer(DialogResult.OK);
 			CommandContext cc = Run(mEditor, new FilePrintAllCommand(), false);
 			Assert.False(cc.Aborted);
