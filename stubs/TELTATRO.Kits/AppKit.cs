@@ -518,7 +518,7 @@ namespace TELTATRO.AppKit
 		public Pane InstallPane(Pane pane)
 		{
 			mEditor.AddDocked(pane);
-			if (mEditor.EditorBody != null) mEditor.AddDocked(mEditor.EditorBody);
+			mEditor.AddDocked(mEditor.EditorBody);
 			return pane;
 		}
 
