@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 using TELTATRO.AppKit;
@@ -135,6 +136,10 @@ namespace TELTATRO.XmlBookViewerKit.Tests
 			Start();
 			Assert.Equal(new[] { "First chapter", "It has two lines" }, Host(Viewers().Single()).BoxView.Lines);
 			Assert.Equal("Chapter Viewer", Viewers().Single().Text);
+
+			OpenFileDialog dlg = new OpenFileDialog();
+			typeof(XmlBookViewer).GetMethod("InitOpenFileDialog", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Viewers().Single(), new object[] { dlg });
+			Assert.Equal(new[] { "*.htm", "*.html", "*.xhtml" }, dlg.Filter.Split('|')[2 * dlg.FilterIndex - 1].Split(';'));
 		}
 
 		[Fact]

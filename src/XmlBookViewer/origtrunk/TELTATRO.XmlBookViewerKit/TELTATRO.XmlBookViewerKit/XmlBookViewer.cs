@@ -149,7 +149,7 @@ namespace TELTATRO.XmlBookViewerKit
 
         protected override void InitOpenFileDialog(OpenFileDialog dlg)
         {
-            dlg.Filter = StringResources.Get(1, "HTML files (*.htm|*.html|*.xhtm)|*.htm|*.html|*.xhtm");
+            dlg.Filter = StringResources.Get(1, "HTML files (*.htm;*.html;*.xhtml)|*.htm;*.html;*.xhtml");
             dlg.Filter += StringResources.Get(2, "|All files (*.*)|*.*");
             dlg.FilterIndex = 1;
             dlg.RestoreDirectory = true;
