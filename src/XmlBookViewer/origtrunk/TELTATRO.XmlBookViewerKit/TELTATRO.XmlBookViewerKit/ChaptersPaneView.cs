@@ -43,24 +43,24 @@ namespace TELTATRO.XmlBookViewerKit
 
 			// Chapter
 			//
-			DataGridViewTextBoxColumn c0 = new DataGridViewTextBoxColumn();
-			c0.Name = "Chapter";
-			c0.HeaderText = "Chapter";
-			c0.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
-			c0.Resizable = DataGridViewTriState.True;
-			c0.ReadOnly = true;
-			c0.Width = 100;
-			mTable.Columns.Add(c0);
+			DataGridViewTextBoxColumn chapterColumn = new DataGridViewTextBoxColumn();
+			chapterColumn.Name = "Chapter";
+			chapterColumn.HeaderText = "Chapter";
+			chapterColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+			chapterColumn.Resizable = DataGridViewTriState.True;
+			chapterColumn.ReadOnly = true;
+			chapterColumn.Width = 100;
+			mTable.Columns.Add(chapterColumn);
 
 			// Filler 
 			//
-			DataGridViewTextBoxColumn c3 = new DataGridViewTextBoxColumn();
-			c3.Name = "Filler";
-			c3.HeaderText = "";
-			c3.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-			c3.Resizable = DataGridViewTriState.NotSet;				// Although it fills out the 'fill', it can't be resized
-			c3.ReadOnly = true;
-			mTable.Columns.Add(c3);
+			DataGridViewTextBoxColumn fillerColumn = new DataGridViewTextBoxColumn();
+			fillerColumn.Name = "Filler";
+			fillerColumn.HeaderText = "";
+			fillerColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+			fillerColumn.Resizable = DataGridViewTriState.NotSet;				// Although it fills out the 'fill', it can't be resized
+			fillerColumn.ReadOnly = true;
+			mTable.Columns.Add(fillerColumn);
 
 			this.ResumeLayout();
         }
