@@ -258,7 +258,7 @@ namespace TELTATRO.XmlBookViewerKit.Tests
 			Start();
 			mEditor.OnEditorIdle(EventArgs.Empty);
 			Table().Rows[1].Selected = true;
-			typeof(DataGridView).GetMethod("OnCellDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Table(), new object[] { new DataGridViewCellEventArgs(0, 1) });
+			typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Table(), new object[] { new DataGridViewCellEventArgs(0, 1) });
 			Assert.Equal(new[] { "one.xhtml", "two.xhtml" }, Viewers().Select(v => v.CurrentUrl.Name).OrderBy(n => n));
 		}
 

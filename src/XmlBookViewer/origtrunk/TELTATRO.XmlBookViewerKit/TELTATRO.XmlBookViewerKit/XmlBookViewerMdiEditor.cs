@@ -158,10 +158,8 @@ namespace TELTATRO.XmlBookViewerKit
 		/// </summary>
         public static Pane InstallChaptersPane(IPaneDock dock)
         {
-			string paneName = "Chapters";
-
 			Pane pane = new Pane();
-			pane.Name = paneName;
+			pane.Name = "Chapters";
 			pane.Dock = DockStyle.Left;		// Where we want
 			pane.PaneState = PaneState.MinimumWidth;
 
